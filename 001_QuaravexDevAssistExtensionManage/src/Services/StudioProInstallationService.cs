@@ -19,7 +19,7 @@ public record StudioProInstallation(string MendixVersion, string InstallationPat
 /// </summary>
 public class StudioProInstallationService
 {
-    public static string GetInstallRoot() =>
+    private static string GetInstallRoot() =>
         Environment.GetEnvironmentVariable("MENDIX_INSTALL_ROOT") is { Length: > 0 } root
             ? root
             : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), "Mendix");

@@ -122,11 +122,7 @@ public partial class MainWindowViewModel : ObservableObject, IDisposable
         await RefreshAsync();
     }
 
-    public void Dispose()
-    {
-        apiClient.Dispose();
-        GC.SuppressFinalize(this);
-    }
+    public void Dispose() => apiClient.Dispose();
 
     private void ShowOffline(Exception ex)
     {
