@@ -104,10 +104,9 @@ public partial class MainWindowViewModel : ObservableObject, IDisposable
     /// </summary>
     public async Task InstallExtensionAsync(StudioProInstallationViewModel row)
     {
-        var latestVersion = row.LatestExtensionVersion;
         await using (var artifact = await apiClient.DownloadAsync(row.MendixStudioProVersion))
         {
-            await installationService.InstallAsync(row.Installation, artifact, latestVersion);
+            await installationService.InstallAsync(row.Installation, artifact, row.LatestExtensionVersion);
         }
 
         await RefreshAsync();
