@@ -17,4 +17,4 @@ until (exec 3<>/dev/tcp/127.0.0.1/5180) 2>/dev/null; do sleep 0.5; done
 
 echo "MENDIX_INSTALL_ROOT=$root"
 MENDIX_INSTALL_ROOT="$root" QUARAVEX_API_URL=http://127.0.0.1:5180/devassist-extension-manager-api \
-    dotnet 001_QuaravexDevAssistExtensionManage/bin/Debug/net10.0/Quaravex.DevAssist.Extension.Manager.dll
+    dotnet Quaravex.DevAssist.Extension.Manager/bin/Debug/net10.0/Quaravex.DevAssist.Extension.Manager.dll
