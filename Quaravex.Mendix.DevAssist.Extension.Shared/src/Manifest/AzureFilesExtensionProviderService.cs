@@ -98,14 +98,13 @@ namespace Quaravex.Mendix.DevAssist.Extension.Shared.ExtensionVersioning.Manifes
                 });
 
             // Select extension with the highest extension version
-            var bestVersion = candidates
+            var bestExtension = candidates
                 .OrderByDescending(e => VersionParser.Parse(e.ExtensionVersion))
                 .FirstOrDefault();
            
             // Start and end both equal the requested version, so this entry would fail its own
             // range test. The empty ArtifactPath and ExtensionVersion mark that nothing fits.
-            var selectedCandidate = bestVersion ?? new ExtensionManifestEntry() { VersionStartIncluding = mendixVersion, VersionEndExcluding = mendixVersion, ArtifactPath = "", ExtensionVersion = "" }; // No compatible extension found, returning empty entry.
-            return selectedCandidate;
+            return bestExtension ?? new ExtensionManifestEntry() { VersionStartIncluding = mendixVersion, VersionEndExcluding = mendixVersion, ArtifactPath = "", ExtensionVersion = "" }; // No compatible extension found, returning empty entry.
         }
 
         /// <summary>
@@ -114,8 +113,7 @@ namespace Quaravex.Mendix.DevAssist.Extension.Shared.ExtensionVersioning.Manifes
         public async Task<ExtensionManifestEntry> GetLatestAvailableVersionInformation(string mendixVersion, CancellationToken cancellationToken = default)
         {
             var manifest = await GetManifestAsync(cancellationToken);
-            var selectedExtension = SelectBestExtension(manifest, mendixVersion);
-            return selectedExtension;
+            return SelectBestExtension(manifest, mendixVersion);
         }
 
         private ShareFileClient GetFileClient(string path)
@@ -142,9 +140,7 @@ namespace Quaravex.Mendix.DevAssist.Extension.Shared.ExtensionVersioning.Manifes
 
             // Last segment is the file
             var fileName = segments[segments.Length - 1];
-            var fileClient = currentDir.GetFileClient(fileName);
-
-            return fileClient;
+            return currentDir.GetFileClient(fileName);
         }
 
         private void Dispose(bool disposing)
